@@ -367,6 +367,6 @@ public class GameManager : MonoBehaviour
     {
         heart = 20;
         SaveData();
-        UIManager.instance.Show(UIPanel.START);
+        UIManager.instance.Show(UIPanel.MAIN);
     }
 }

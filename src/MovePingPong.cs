@@ -1,5 +1,11 @@
 using UnityEngine;
 
+public enum PingPongAxis
+{
+    X,
+    Y
+}
+
 public class MovePingPong : Obstacle
 {
     public GameObject underLine;
@@ -20,6 +26,8 @@ public class MovePingPong : Obstacle
 	protected override void Start()
 	{
 		base.Start();
+		GameManager.instance.eventGameStart += GameStart;
+		GameManager.instance.eventGameEnd += GameEnd;
 		originPos = transform.position;
 		// Obstacles that always move start at a random phase so they don't move in step.
 		// Line-gated ones start at 0.

@@ -7,7 +7,8 @@ public enum UIPanel
     MAIN,
     END,
     SETTINGS,
-    CHARACTER
+    CHARACTER,
+    ENDING
 }
 public class UIManager : MonoBehaviour {
 	public static UIManager instance;
@@ -147,6 +148,9 @@ public class UIManager : MonoBehaviour {
 				break;
 			case UIPanel.CHARACTER:
 				this.Show(3);
+				break;
+			case UIPanel.ENDING:
+				this.Show(5);
 				break;
 			default:
 				break;
