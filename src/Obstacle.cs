@@ -36,8 +36,8 @@ public class Obstacle : MonoBehaviour
     }
 
 	/// <summary>
-	/// Re-enabling the object switches its collider back on even when no line is playing, and it
-	/// looks the collider up again if Start has not run yet.
+	/// Re-enabling the object restores its collider to whether its line is playing, and it looks
+	/// the collider up again if Start has not run yet.
 	/// </summary>
 	private void OnEnable()
 	{
@@ -48,7 +48,7 @@ public class Obstacle : MonoBehaviour
 
 		if (col != null)
 		{
-			col.enabled = true;
+			col.enabled = isLinePlaying;
 		}
 	}
 }

@@ -443,7 +443,7 @@ public class UIManager : MonoBehaviour {
 				character_adsImage.SetActive(false);
 				character_adsCount.gameObject.SetActive(false);
 				character_lockImage.SetActive(false);
-				character_adsImage.SetActive(false);
+				character_AdsIcon.SetActive(false);
 				character_select.SetActive(character_unlockInfo[currentCharacterNum]);
 				character_Like.SetActive(!character_unlockInfo[currentCharacterNum]);
 				character_Rate.SetActive(false);

@@ -127,6 +127,8 @@ public class GameTests
 		Play("touch hole");
 		Assert.Equal(1, game.lineDownCount);
 		Assert.Equal(0f, line.blind.color.a);
+		game.mapController.listLine[0].gameObject.SetActive(false);
+		game.mapController.listLine[0].gameObject.SetActive(true);
 		Assert.All(cleared, o => Assert.False(o.col.enabled));
 		Assert.All(line.GetComponentsInChildren<Obstacle>(), o => Assert.True(o.col.enabled));
 		Assert.Equal(checkpoint.y - line.height, game.checkPoint.position.y, 3);
