@@ -44,7 +44,7 @@ public class MapController : MonoBehaviour {
 			// Lines alternate 0.2 units left and right, and prefabs repeat in order through
 			// prefLine.
 			Vector3 tempPosition = new Vector3(i % 2 == 0 ? -0.2f : 0.2f, startPositionY, 0);
-            GameObject tempGameObject = Instantiate(prefLine[((int)Mathf.Repeat(i, prefLine.Length))], tempPosition, Quaternion.identity, transform);
+            GameObject tempGameObject = Instantiate(prefLine[(int)Mathf.Repeat(i, prefLine.Length)], tempPosition, Quaternion.identity, transform);
             Line tempLine = tempGameObject.GetComponent<Line>();
             startPositionY -= tempLine.height;
 
