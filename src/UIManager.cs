@@ -138,19 +138,19 @@ public class UIManager : MonoBehaviour {
 		switch (p)
 		{
 			case UIPanel.MAIN:
-				this.Show(0);
+				Show(0);
 				break;
 			case UIPanel.END:
-				this.Show(1);
+				Show(1);
 				break;
 			case UIPanel.SETTINGS:
-				this.Show(2);
+				Show(2);
 				break;
 			case UIPanel.CHARACTER:
-				this.Show(3);
+				Show(3);
 				break;
 			case UIPanel.ENDING:
-				this.Show(5);
+				Show(5);
 				break;
 			default:
 				break;
