@@ -141,7 +141,6 @@ public class GameManager : MonoBehaviour
         // Throws if no one has subscribed to eventGameStart.
         eventGameStart();
         mapController.listLine[lineDownCount].BroadcastMessage("LineStart", SendMessageOptions.DontRequireReceiver);
-        //아날4
         if(!ObscuredPrefs.GetBool(string.Format("LineStart{0}", lineDownCount), false))
         {
             ObscuredPrefs.SetBool(string.Format("LineStart{0}", lineDownCount), true);
@@ -170,7 +169,6 @@ public class GameManager : MonoBehaviour
             heart--;
             if (heart < 0) heart = 0;
         }
-        //아날5
         GoogleAnalyticsV3.getInstance().LogEvent("달성도", "시도횟수", tryCount.ToString(), 1);
         // Unlock flags are only ever set to true here; they stay set until the prefs are deleted.
         if (tryCount >= 300 && !ObscuredPrefs.GetBool("CharacterUnlock8", false))
@@ -196,7 +194,6 @@ public class GameManager : MonoBehaviour
         if(lineDownCount + 1 >= mapController.lineCount)
         {
             ObscuredPrefs.SetBool("CharacterUnlock10", true);
-            //아날6
             GoogleAnalyticsV3.getInstance().LogEvent("달성도", "클리어", "클리어", 1);
             Ending();
             
